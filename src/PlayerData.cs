@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+/// <summary>
+/// Per-player setup record holding the bound device, tint and team.
+/// </summary>
+public class PlayerData
+{
+    public string PlayerName;
+    public InputDevice Device;
+    public Color PlayerColor;
+    public Entity.Team Team;
+
+    public PlayerData(string playerName, InputDevice deviceID, Color playerColor, Entity.Team team)
+    {
+        PlayerName = playerName;
+        Device = deviceID;
+        PlayerColor = playerColor;
+        Team = team;
+    }
+}
