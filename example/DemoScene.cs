@@ -17,6 +17,7 @@ public class DemoScene
 
     public GameObject Player, Shooter, Platform, LobbyPanel, InPlayPanel, ImpactPrefab;
     public PlayerController2D Controller;
+    public Rigidbody2D Body;
     public Animator Animator;
     public InputAction Move, Jump, Crouch, Previous;
     public Camera Camera;
@@ -90,7 +91,7 @@ public class DemoScene
     {
         Player = Make(data.PlayerName, 0f, 0.5f);
         Player.layer = PlayerLayer;
-        Player.AddComponent<Rigidbody2D>();
+        Body = Player.AddComponent<Rigidbody2D>();
         Player.AddComponent<BoxCollider2D>();
         var sensor = Make("Sensor", 0f, 0.5f, Player.transform).AddComponent<BoxCollider2D>();
         sensor.isTrigger = true;
@@ -149,10 +150,12 @@ public class DemoScene
         return projectile;
     }
 
+    public static void Wait(float seconds) => Engine.Step((int)Math.Round(seconds / Time.deltaTime));
+
     public string Status()
     {
         var camera = Camera.transform.position;
-        return $"t={Time.time:0.00} pos={Player.transform.position} vel={Player.GetComponent<Rigidbody2D>().linearVelocity} " +
+        return $"t={Time.time:0.00} pos={Player.transform.position} vel={Body.linearVelocity} " +
             $"grounded={Animator.GetBool("IsGrounded")} health={Controller.CurrentHealth} lives={Controller.lives} " +
             $"god={Controller.IsGod} dashing={Controller.IsDashing} active={Player.activeSelf} " +
             $"camera={camera} size={Camera.orthographicSize:0.00} lobby={LobbyPanel.activeSelf} inplay={InPlayPanel.activeSelf}";

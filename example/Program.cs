@@ -28,7 +28,7 @@ while ((line = Console.ReadLine()) != null)
             case "block": scene.Controller.isBlocking = argument == "on"; break;
             case "shoot": scene.Shoot(int.Parse(argument)); break;
             case "state": GameStateManager.instance.CurrentState = Enum.Parse<GameStateManager.GameState>(argument); break;
-            case "wait": Engine.Step((int)Math.Round(float.Parse(argument) / Time.deltaTime)); break;
+            case "wait": DemoScene.Wait(float.Parse(argument)); break;
             default:
                 Console.WriteLine($"unknown command: {words[0]}");
                 continue;
