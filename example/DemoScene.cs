@@ -16,6 +16,7 @@ public class DemoScene
     public const int PlayerLayer = 3, GroundLayer = 6, PlatformLayer = 7;
 
     public GameObject Player, Shooter, Platform, LobbyPanel, InPlayPanel, ImpactPrefab;
+    public PlayerData Data;
     public PlayerController2D Controller;
     public Rigidbody2D Body;
     public Animator Animator;
@@ -68,8 +69,8 @@ public class DemoScene
         scene.Shooter = scene.Make("Shooter", 8f, 0.5f);
         scene.Shooter.AddComponent<BoxCollider2D>();
 
-        var data = new PlayerData("Player1", new InputDevice(), new Color(0.2f, 0.6f, 1f), Entity.Team.Red);
-        scene.MakePlayer(data, maskBarScript);
+        scene.Data = new PlayerData("Player1", new InputDevice(), new Color(0.2f, 0.6f, 1f), Entity.Team.Red);
+        scene.MakePlayer(scene.Data, maskBarScript);
 
         var cameraObject = scene.Make("Main Camera", 0f, 0f);
         cameraObject.transform.position = new Vector3(0f, 0f, -10f);
