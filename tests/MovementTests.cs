@@ -18,6 +18,17 @@ public class MovementTests
         return peak;
     }
 
+    // Jumps, then presses again in the air: true when that second jump takes.
+    private bool SecondJumpTakes()
+    {
+        _scene.Jump.Press();
+        DemoScene.Wait(0.2f);
+        _scene.Jump.Release();
+        _scene.Jump.Press();
+        DemoScene.Wait(0.1f);
+        return _scene.Body.linearVelocity.y > 10f;
+    }
+
     [Fact]
     public void RunAcceleratesTurnsAndStops()
     {
@@ -61,20 +72,14 @@ public class MovementTests
     public void OneAirJumpUntilTheNextLanding()
     {
         DemoScene.Wait(0.1f);
-        for (int jump = 0; jump < 3; jump++)
-        {
-            _scene.Jump.Press();
-            DemoScene.Wait(0.2f);
-            _scene.Jump.Release();
-            Assert.Equal(jump < 2, _scene.Body.linearVelocity.y > 5f);
-        }
-        DemoScene.Wait(2f);
-        _scene.Jump.Press();
-        DemoScene.Wait(0.2f);
+        Assert.True(SecondJumpTakes());
         _scene.Jump.Release();
         _scene.Jump.Press();
         DemoScene.Wait(0.1f);
-        Assert.True(_scene.Body.linearVelocity.y > 10f);
+        Assert.True(_scene.Body.linearVelocity.y < 10f);
+        _scene.Jump.Release();
+        DemoScene.Wait(2f);
+        Assert.True(SecondJumpTakes());
     }
 
     [Fact]
@@ -83,12 +88,7 @@ public class MovementTests
         DemoScene.Wait(0.1f);
         _scene.Body.position = new Vector2(0f, 10f);
         DemoScene.Wait(0.04f);
-        _scene.Jump.Press();
-        DemoScene.Wait(0.2f);
-        _scene.Jump.Release();
-        _scene.Jump.Press();
-        DemoScene.Wait(0.1f);
-        Assert.True(_scene.Body.linearVelocity.y > 10f);
+        Assert.True(SecondJumpTakes());
     }
 
     [Fact]
