@@ -137,8 +137,9 @@ public class DemoScene
         var to = Player.transform.position;
         float dx = to.x - from.x, dy = to.y - from.y, length = MathF.Max(MathF.Sqrt(dx * dx + dy * dy), 1e-4f);
         var shot = Make("Projectile", from.x, from.y);
-        shot.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-        shot.GetComponent<BoxCollider2D>().isTrigger = true;
+        var box = shot.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(0.2f, 0.2f);
+        box.isTrigger = true;
         var body = shot.AddComponent<Rigidbody2D>();
         body.bodyType = RigidbodyType2D.Kinematic;
         body.linearVelocity = new Vector2(dx / length, dy / length) * 15f;
