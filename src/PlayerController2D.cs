@@ -189,8 +189,6 @@ public class PlayerController2D : Entity
 
     private void OnDestroy()
     {
-        // Only move, jump and the controls-changed handler are unsubscribed here; the mask
-        // handlers are not removed.
         if (_moveAction != null)
         {
             _moveAction.performed -= _onMovePerformed;
@@ -200,6 +198,11 @@ public class PlayerController2D : Entity
         {
             _jumpAction.started -= _onJumpStarted;
             _jumpAction.canceled -= _onJumpCanceled;
+        }
+        if (_maskSwitchAction != null)
+        {
+            _maskPowerAction.performed -= _onMaskPowerUsed;
+            _maskSwitchAction.performed -= _onMaskSwitched;
         }
         if (_playerInput != null)
         {

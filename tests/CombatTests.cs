@@ -142,6 +142,17 @@ public class CombatTests
     }
 
     [Fact]
+    public void DestroyedPlayerNoLongerHearsTheMaskActions()
+    {
+        var map = _scene.Player.GetComponent<UnityEngine.InputSystem.PlayerInput>().currentActionMap;
+        Object.Destroy(_scene.Player);
+        map.Enable();
+        var output = TestOutput.Capture();
+        Tap(_scene.Crouch);
+        Assert.DoesNotContain("sound Heal", output.ToString());
+    }
+
+    [Fact]
     public void SoundPlaysTheNamedClipOnly()
     {
         var output = TestOutput.Capture();
