@@ -11,10 +11,10 @@ public class PlayerData
     public Color PlayerColor;
     public Entity.Team Team;
 
-    public PlayerData(string playerName, InputDevice deviceID, Color playerColor, Entity.Team team)
+    public PlayerData(string playerName, InputDevice device, Color playerColor, Entity.Team team)
     {
         PlayerName = playerName;
-        Device = deviceID;
+        Device = device;
         PlayerColor = playerColor;
         Team = team;
     }
