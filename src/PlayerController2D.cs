@@ -214,9 +214,8 @@ public class PlayerController2D : Entity
     {
         // Grounded is written in FixedUpdate, so Update works from the most recent physics-step
         // value.
-        bool localGrounded = grounded;
         // update timers
-        if (localGrounded)
+        if (grounded)
             lastGroundedTime = coyoteTime;
         else
             lastGroundedTime -= Time.deltaTime;
